@@ -76,4 +76,28 @@ namespace WSAListView
             throw new NotImplementedException();
         }
     }
+
+    public class FontStyleConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType,
+                    object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (value is WSCard)
+            {
+                WSField field = ((WSCard)value).GetField(WCFieldID.WCFID_LabelID);
+                if (field != null && (field.ToValue() == (uint)WCLabelID.WCL_ShareDirExchange ||
+                    field.ToValue() == (uint)WCLabelID.WCL_NameCardExchange))
+                {
+                    return FontWeights.Bold;
+                }
+            }
+            return FontWeights.Normal;
+        }
+
+        public object ConvertBack(object value, Type targetType,
+                                  object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
 }

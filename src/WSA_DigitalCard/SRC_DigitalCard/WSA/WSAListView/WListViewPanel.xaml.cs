@@ -366,6 +366,8 @@ namespace WSAListView
         {
             if (WSSystem.GetSystem() != null)
             {
+                WSSystem.GetSystem().GetEvent().OnGetCard -= new WSEvent.EventGetCard(ListView_OnGetCard);
+                WSSystem.GetSystem().GetEvent().OnCardInserted -= new WSEvent.EventCard(ListView_OnCardInserted);
                 WSSystem.GetSystem().GetEvent().OnGetCard += new WSEvent.EventGetCard(ListView_OnGetCard);
                 WSSystem.GetSystem().GetEvent().OnCardInserted += new WSEvent.EventCard(ListView_OnCardInserted);
                 if (WSSystem.GetSystem().GetCurrProject() != null)
@@ -469,6 +471,8 @@ namespace WSAListView
                     else
                         idstring = "[" + (int)(c.wcField) + "]";
                     Binding bindingName = new Binding(idstring);
+                    if ((int)(c.wcField) == (int)(WCFieldID.WCFID_LabelID))
+                        bindingName.Converter = new LabelIDConverter();
                     factory.SetBinding(TextBlock.TextProperty, bindingName);
 
                     Binding bindingWeight = new Binding();
@@ -497,6 +501,8 @@ namespace WSAListView
                         aWCFieldID = "[" + (int)(c.wcField) + "]";
                     DataTemplate aDT = new DataTemplate();
                     Binding aBinding = new Binding(aWCFieldID);
+                    if ((int)(c.wcField) == (int)(WCFieldID.WCFID_LabelID))
+                        aBinding.Converter = new LabelIDConverter();
                     FrameworkElementFactory cellFactory = new FrameworkElementFactory(typeof(TextBlock));
                     cellFactory.SetValue(TextBlock.TextAlignmentProperty, c.colAlign);
                     cellFactory.SetBinding(TextBlock.TextProperty, aBinding);

@@ -1,0 +1,7 @@
+namespace WSBSystem
+{
+    public class WSGlobalObj
+    {
+        public WSCardCollection CardCollection = new WSCardCollection();
+    }
+}

@@ -1,0 +1,10 @@
+namespace WSBSystem
+{
+    public class WSProjectSetting
+    {
+        public ListColumn GetListViewColumn()
+        {
+            return new ListColumn();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WSBUtility
+{
+    public enum LOG_LEVEL
+    {
+        ERROR
+    }
+}
