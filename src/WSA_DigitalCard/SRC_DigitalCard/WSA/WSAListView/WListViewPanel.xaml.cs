@@ -33,7 +33,7 @@ namespace WSAListView
         private DragAdorner _adorner = null;
         private AdornerLayer _layer;
 
-        private System.Windows.DependencyProperty m_dependencyPropertyRegister = null;
+        private static System.Windows.DependencyProperty m_dependencyPropertyRegister = null;
         private System.Windows.DependencyProperty GetDependencyPropertyRegister()
         {
             return m_dependencyPropertyRegister;
@@ -50,7 +50,8 @@ namespace WSAListView
         public WListViewPanel()
         {
             InitializeComponent();
-            m_dependencyPropertyRegister = System.Windows.DependencyProperty.Register("XFieldID", typeof(WCFieldID), typeof(GridViewColumn));
+            if (m_dependencyPropertyRegister == null)
+                m_dependencyPropertyRegister = System.Windows.DependencyProperty.Register("XFieldID", typeof(WCFieldID), typeof(GridViewColumn));
             WSlist.SelectionChanged += new SelectionChangedEventHandler(WSlist_SelectionChanged);
             WSlist.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(WSlist_PreviewMouseLeftButtonDown);
             WSlist.MouseMove += new MouseEventHandler(WSlist_MouseMove);
@@ -307,6 +308,7 @@ namespace WSAListView
             DragScope.AllowDrop = previousDragScopeAllowDrop;
 
             // Clean up the drag
+            _layer.Remove(_adorner);
             _adorner = null;
             WSlist.GiveFeedback -= feedbackhandler;
 
