@@ -136,43 +136,37 @@ namespace WSAListView
 
         private void DragSource_GiveFeedback(object sender, GiveFeedbackEventArgs e)
         {
-            try
-            {
-                if (WSSystem.GetSystem().GetGlobalObj() != null)
-                    if (WSSystem.GetSystem().GetGlobalObj().CardCollection != null)
+            if (WSSystem.GetSystem().GetGlobalObj() != null)
+                if (WSSystem.GetSystem().GetGlobalObj().CardCollection != null)
+                {
+                    CateItem cate2Make = WSSystem.GetSystem().GetGlobalObj().CardCollection.GetMouseOverCategory();
+                    CateItem Current = WSSystem.GetSystem().GetGlobalObj().CardCollection.GetCurrentCategory();
+                    if (cate2Make != null)
                     {
-                        CateItem cate2Make = WSSystem.GetSystem().GetGlobalObj().CardCollection.GetMouseOverCategory();
-                        CateItem Current = WSSystem.GetSystem().GetGlobalObj().CardCollection.GetCurrentCategory();
-                        if (cate2Make != null)
+                        if (!WCSpecCategory.IsRecycle(Current.ID))
                         {
-                            if (!WCSpecCategory.IsRecycle(Current.ID))
+                            // System's can not drag card to System's
+                            if (WCSpecCategory.IsRoot(cate2Make.ID))
                             {
-                                // System's can not drag card to System's
-                                if (WCSpecCategory.IsRoot(cate2Make.ID))
-                                {
-                                    this.Cursor = System.Windows.Input.Cursors.No;
-                                }
-                                else
-                                    this.Cursor = System.Windows.Input.Cursors.Arrow;
+                                this.Cursor = System.Windows.Input.Cursors.No;
                             }
                             else
-                            {
-                                // Trash system can not get card from those
-                                if (WCSpecCategory.IsRecycle(cate2Make.ID))
-                                    this.Cursor = System.Windows.Input.Cursors.No;
-                                else
-                                    this.Cursor = System.Windows.Input.Cursors.Arrow;
-                            }
+                                this.Cursor = System.Windows.Input.Cursors.Arrow;
                         }
-
-                        Mouse.SetCursor(this.Cursor);
-                        e.UseDefaultCursors = false;
-                        e.Handled = true;
+                        else
+                        {
+                            // Trash system can not get card from those
+                            if (WCSpecCategory.IsRecycle(cate2Make.ID))
+                                this.Cursor = System.Windows.Input.Cursors.No;
+                            else
+                                this.Cursor = System.Windows.Input.Cursors.Arrow;
+                        }
                     }
-            }
-            finally
-            {
-            }
+
+                    Mouse.SetCursor(this.Cursor);
+                    e.UseDefaultCursors = false;
+                    e.Handled = true;
+                }
         }
 
 
@@ -189,7 +183,6 @@ namespace WSAListView
                 if (Math.Abs(mousePos.X - m_startPoint.X) > SystemParameters.MinimumHorizontalDragDistance ||
                     Math.Abs(mousePos.Y - m_startPoint.Y) > SystemParameters.MinimumVerticalDragDistance)
                 {
-                    ListView listView = sender as ListView;
                     ListViewItem listViewItem = FindAnchestor<ListViewItem>((DependencyObject)e.OriginalSource);
                     if (listViewItem != null)
                     {
@@ -410,7 +403,6 @@ namespace WSAListView
         {
             // 要把欄寬計算出來存起來
             List<ColumnDefine> lcol = new List<ColumnDefine>();
-            DependencyProperty dependencyProperty = GetDependencyPropertyRegister();
             foreach (GridViewColumn column in listGridView.Columns)
             {
                 ColumnDefine cdf = new ColumnDefine();
@@ -443,7 +435,6 @@ namespace WSAListView
             if (!bDBExisted)
                 InitialColumnList();
 
-            HideListView = null;
             HideListView = new ListView();
             GridView gv = new GridView();
             HideListView.View = gv;
@@ -473,7 +464,7 @@ namespace WSAListView
                     else
                         idstring = "[" + (int)(c.wcField) + "]";
                     Binding bindingName = new Binding(idstring);
-                    if ((int)(c.wcField) == (int)(WCFieldID.WCFID_LabelID))
+                    if (c.wcField == WCFieldID.WCFID_LabelID)
                         bindingName.Converter = new LabelIDConverter();
                     factory.SetBinding(TextBlock.TextProperty, bindingName);
 
@@ -503,7 +494,7 @@ namespace WSAListView
                         aWCFieldID = "[" + (int)(c.wcField) + "]";
                     DataTemplate aDT = new DataTemplate();
                     Binding aBinding = new Binding(aWCFieldID);
-                    if ((int)(c.wcField) == (int)(WCFieldID.WCFID_LabelID))
+                    if (c.wcField == WCFieldID.WCFID_LabelID)
                         aBinding.Converter = new LabelIDConverter();
                     FrameworkElementFactory cellFactory = new FrameworkElementFactory(typeof(TextBlock));
                     cellFactory.SetValue(TextBlock.TextAlignmentProperty, c.colAlign);
@@ -560,7 +551,7 @@ namespace WSAListView
                     else
                         idstring = "[" + (int)(c.wcField) + "]";
                     Binding bindingName = new Binding(idstring);
-                    if ((int)(c.wcField) == (int)(WCFieldID.WCFID_LabelID))
+                    if (c.wcField == WCFieldID.WCFID_LabelID)
                     {
 
                         bindingName.Converter = new LabelIDConverter();
@@ -593,7 +584,7 @@ namespace WSAListView
                         aWCFieldID = "[" + (int)(c.wcField) + "]";
                     DataTemplate aDT = new DataTemplate();
                     Binding aBinding = new Binding(aWCFieldID);
-                    if ((int)(c.wcField) == (int)(WCFieldID.WCFID_LabelID))
+                    if (c.wcField == WCFieldID.WCFID_LabelID)
                     {
 
                         aBinding.Converter = new LabelIDConverter();
