@@ -377,26 +377,16 @@ namespace WSAListView
         internal void InitialColumnList()
         {
             // 選初始選項
-            ColumnDefine cd1 = new ColumnDefine(WCFieldID.WCFID_DefaultTitle, 110);
-            ColumnDefList.Add(cd1);
-            ColumnDefine cd2 = new ColumnDefine(WCFieldID.WCFID_ExtType, 100);
-            ColumnDefList.Add(cd2);
-            ColumnDefine cd3 = new ColumnDefine(WCFieldID.WCFID_Grade, 100);
-            ColumnDefList.Add(cd3);
-            ColumnDefine cd5 = new ColumnDefine(WCFieldID.WCFID_File16_DefAuthor, 120);
-            ColumnDefList.Add(cd5);
-            ColumnDefine cd11 = new ColumnDefine(WCFieldID.WCFID_File13_DefSource, 120);
-            ColumnDefList.Add(cd11);
-            ColumnDefine cd6 = new ColumnDefine(WCFieldID.WCFID_File12_AddDate, 100);
-            ColumnDefList.Add(cd6);
-            ColumnDefine cd12 = new ColumnDefine(WCFieldID.WCFID_File21_ModifyTime, 160);
-            ColumnDefList.Add(cd12);
-            ColumnDefine cd8 = new ColumnDefine(WCFieldID.WCFID_File8_Desc, 180);
-            ColumnDefList.Add(cd8);
-            ColumnDefine cd9 = new ColumnDefine(WCFieldID.WCFID_LabelID, 100);
-            ColumnDefList.Add(cd9);
-            ColumnDefine cd10 = new ColumnDefine(WCFieldID.WCFID_ID, 150);
-            ColumnDefList.Add(cd10);
+            ColumnDefList.Add(new ColumnDefine(WCFieldID.WCFID_DefaultTitle, 110));
+            ColumnDefList.Add(new ColumnDefine(WCFieldID.WCFID_ExtType, 100));
+            ColumnDefList.Add(new ColumnDefine(WCFieldID.WCFID_Grade, 100));
+            ColumnDefList.Add(new ColumnDefine(WCFieldID.WCFID_File16_DefAuthor, 120));
+            ColumnDefList.Add(new ColumnDefine(WCFieldID.WCFID_File13_DefSource, 120));
+            ColumnDefList.Add(new ColumnDefine(WCFieldID.WCFID_File12_AddDate, 100));
+            ColumnDefList.Add(new ColumnDefine(WCFieldID.WCFID_File21_ModifyTime, 160));
+            ColumnDefList.Add(new ColumnDefine(WCFieldID.WCFID_File8_Desc, 180));
+            ColumnDefList.Add(new ColumnDefine(WCFieldID.WCFID_LabelID, 100));
+            ColumnDefList.Add(new ColumnDefine(WCFieldID.WCFID_ID, 150));
         }
 
         public void SaveDisplayColumn()
