@@ -24,23 +24,23 @@ namespace WSAListView
         public object Convert(object value, Type targetType,
                                                object parameter, System.Globalization.CultureInfo culture)
         {   
-            BitmapImage imgThumWarning = null;
+            BitmapImage imgSideIcon = null;
 
             if (value is WSCard)
             {
                 WSCard oCard = (WSCard)value;
                 if (oCard.CardSideType == CARD_SIDE_TYPE.CST_Double)
                 {
-                    imgThumWarning = doGetImageSourceFromResource("WSAListView", "images/名片單雙面標示icon_雙.png");
+                    imgSideIcon = doGetImageSourceFromResource("WSAListView", "images/名片單雙面標示icon_雙.png");
                 }
                 else if (oCard.CardSideType == CARD_SIDE_TYPE.CST_Single)
                 {
-                    imgThumWarning = doGetImageSourceFromResource("WSAListView", "images/名片單雙面標示icon_單.png");
+                    imgSideIcon = doGetImageSourceFromResource("WSAListView", "images/名片單雙面標示icon_單.png");
                 }
                 else
-                    imgThumWarning = null;
+                    imgSideIcon = null;
             }
-                return imgThumWarning;
+                return imgSideIcon;
         }
         public object ConvertBack(object value, Type targetType,
                                   object parameter, System.Globalization.CultureInfo culture)

@@ -33,10 +33,10 @@ namespace WSAListView
         private DragAdorner _adorner = null;
         private AdornerLayer _layer;
 
-        private static System.Windows.DependencyProperty m_dependencyPropertyRegister = null;
-        private System.Windows.DependencyProperty GetDependencyPropertyRegister()
+        private static System.Windows.DependencyProperty m_fieldIDProperty = null;
+        private System.Windows.DependencyProperty GetFieldIDProperty()
         {
-            return m_dependencyPropertyRegister;
+            return m_fieldIDProperty;
         }
 
         public ObservableCollection<WSCard> CardCollection
@@ -50,8 +50,8 @@ namespace WSAListView
         public WListViewPanel()
         {
             InitializeComponent();
-            if (m_dependencyPropertyRegister == null)
-                m_dependencyPropertyRegister = System.Windows.DependencyProperty.Register("XFieldID", typeof(WCFieldID), typeof(GridViewColumn));
+            if (m_fieldIDProperty == null)
+                m_fieldIDProperty = System.Windows.DependencyProperty.Register("XFieldID", typeof(WCFieldID), typeof(GridViewColumn));
             WSlist.SelectionChanged += new SelectionChangedEventHandler(WSlist_SelectionChanged);
             WSlist.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(WSlist_PreviewMouseLeftButtonDown);
             WSlist.MouseMove += new MouseEventHandler(WSlist_MouseMove);
@@ -139,14 +139,14 @@ namespace WSAListView
             if (WSSystem.GetSystem().GetGlobalObj() != null)
                 if (WSSystem.GetSystem().GetGlobalObj().CardCollection != null)
                 {
-                    CateItem cate2Make = WSSystem.GetSystem().GetGlobalObj().CardCollection.GetMouseOverCategory();
-                    CateItem Current = WSSystem.GetSystem().GetGlobalObj().CardCollection.GetCurrentCategory();
-                    if (cate2Make != null)
+                    CateItem cateMouseOver = WSSystem.GetSystem().GetGlobalObj().CardCollection.GetMouseOverCategory();
+                    CateItem cateCurrent = WSSystem.GetSystem().GetGlobalObj().CardCollection.GetCurrentCategory();
+                    if (cateMouseOver != null)
                     {
-                        if (!WCSpecCategory.IsRecycle(Current.ID))
+                        if (!WCSpecCategory.IsRecycle(cateCurrent.ID))
                         {
                             // System's can not drag card to System's
-                            if (WCSpecCategory.IsRoot(cate2Make.ID))
+                            if (WCSpecCategory.IsRoot(cateMouseOver.ID))
                             {
                                 this.Cursor = System.Windows.Input.Cursors.No;
                             }
@@ -156,7 +156,7 @@ namespace WSAListView
                         else
                         {
                             // Trash system can not get card from those
-                            if (WCSpecCategory.IsRecycle(cate2Make.ID))
+                            if (WCSpecCategory.IsRecycle(cateMouseOver.ID))
                                 this.Cursor = System.Windows.Input.Cursors.No;
                             else
                                 this.Cursor = System.Windows.Input.Cursors.Arrow;
@@ -438,7 +438,7 @@ namespace WSAListView
 
                     // 解決 不同 Property 重覆綁定 GridViewColumn 會發應倒數第二個 Binding 值 的 bug
                     GridViewColumn gvc = new GridViewColumn();
-                    gvc.SetCurrentValue(m_dependencyPropertyRegister, c.wcField);
+                    gvc.SetCurrentValue(m_fieldIDProperty, c.wcField);
                     gvc.Header = c;
                     gvc.Width = width;
 
@@ -474,16 +474,16 @@ namespace WSAListView
                     GridViewColumn aGVC = new GridViewColumn();
                     aGVC.Header = DisplayName;
                     aGVC.Width = width;
-                    string aWCFieldID = "";
+                    string aBindingPath = "";
                     if (WSField.GetCateID(c.wcField) == WCFieldCateID.WCFCID_DDB)
                     {// DDB ID
                         int iSeq = WSField.GetFieldSeq(c.wcField);
-                        aWCFieldID = "Name[" + iSeq.ToString() + "].Name";
+                        aBindingPath = "Name[" + iSeq.ToString() + "].Name";
                     }
                     else
-                        aWCFieldID = "[" + (int)(c.wcField) + "]";
+                        aBindingPath = "[" + (int)(c.wcField) + "]";
                     DataTemplate aDT = new DataTemplate();
-                    Binding aBinding = new Binding(aWCFieldID);
+                    Binding aBinding = new Binding(aBindingPath);
                     if (c.wcField == WCFieldID.WCFID_LabelID)
                         aBinding.Converter = new LabelIDConverter();
                     FrameworkElementFactory cellFactory = new FrameworkElementFactory(typeof(TextBlock));
@@ -504,7 +504,7 @@ namespace WSAListView
 
         private void WListViewPanel_Loaded(object sender, RoutedEventArgs e)
         {
-            DependencyProperty dependencyProperty = GetDependencyPropertyRegister();
+            DependencyProperty dependencyProperty = GetFieldIDProperty();
 
             this.KeyUp += new System.Windows.Input.KeyEventHandler(WListViewPanel_KeyUp);
             // ListView 給 GridViewColumnHeader 和其他的 GridViewColumns 建立 GridView Template 的時候用到
@@ -564,16 +564,16 @@ namespace WSAListView
                     GridViewColumn aGVC = new GridViewColumn();
                     aGVC.Header = DisplayName;
                     aGVC.Width = width;
-                    string aWCFieldID = "";
+                    string aBindingPath = "";
                     if (WSField.GetCateID(c.wcField) == WCFieldCateID.WCFCID_DDB)
                     {// DDB ID
                         int iSeq = WSField.GetFieldSeq(c.wcField);
-                        aWCFieldID = "Name[" + iSeq.ToString() + "].Name";
+                        aBindingPath = "Name[" + iSeq.ToString() + "].Name";
                     }
                     else
-                        aWCFieldID = "[" + (int)(c.wcField) + "]";
+                        aBindingPath = "[" + (int)(c.wcField) + "]";
                     DataTemplate aDT = new DataTemplate();
-                    Binding aBinding = new Binding(aWCFieldID);
+                    Binding aBinding = new Binding(aBindingPath);
                     if (c.wcField == WCFieldID.WCFID_LabelID)
                     {
 
@@ -804,7 +804,7 @@ namespace WSAListView
                 GridViewColumn c = headerClicked.Column;
                 if (c != null)
                 {
-                    DependencyProperty dependencyProperty = GetDependencyPropertyRegister();
+                    DependencyProperty dependencyProperty = GetFieldIDProperty();
                     object keyObject = c.GetValue(dependencyProperty);
                     if (keyObject != null)
                     {
