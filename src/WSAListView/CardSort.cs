@@ -17,7 +17,7 @@ public class WSCardSort : IComparer
 
     public int Compare(object x, object y)
     {
-        if ((x is WSCard) == false && (y as WSCard) == null)
+        if (!(x is WSCard) && !(y is WSCard))
         {
             throw new ArgumentException("SortCreatures can only sort WSCard objects.");
         }
